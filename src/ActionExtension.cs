@@ -8,7 +8,7 @@ public static class ActionExtension
     /// otherwise value is default(TValue).
     /// </summary>
     public static TryGetValueDelegate<TKey, TValue> MakeTryGetValue<TKey, TValue>(
-        Func<TKey, TValue> getValue, 
+        this Func<TKey, TValue> getValue, 
         Predicate<TKey> hasValue
         )
     {

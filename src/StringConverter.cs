@@ -3,7 +3,7 @@ using System.Text;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Globalization;
-using Mono.Xml;
+using System.Xml;
 
 
 #if REGEX_AVAILABLE

@@ -1,6 +1,7 @@
 using System;
 
 using UnityEngine;
+using PlayerPrefs = System.PlayerPrefs;
 
 using System.Runtime.CompilerServices;
 

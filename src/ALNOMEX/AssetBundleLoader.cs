@@ -84,8 +84,8 @@ namespace ALNOMEX
         /// </summary>
         public static IEnumerator RefreshAssets(Action<string> onStatus, Action<double, double> onData, int version)
         {
-            onStatus.SafeInvoke(LocalizationStore.Get("Key_0920")); // Checking updates...
-            Log.Info("downloading from: {0}", BundlesDescriptionSource.BundlesDescUrl);
+            onStatus.Fire(LocalizationStore.Get("Key_0920")); // Checking updates...
+            Log.Trace("downloading from: {0}", BundlesDescriptionSource.BundlesDescUrl);
             WWW www = new WWW(BundlesDescriptionSource.BundlesDescUrl);
             // Yielding the WWW suspends the coroutine until the download finishes.
             yield return www;
@@ -93,23 +93,23 @@ namespace ALNOMEX
             var sum = descriptors.Sum(x => x.size);
 
             long totalLoadedSize = 0;
-            Log.Debug("Need load: {0} bytes", sum);
+            Log.Trace("Need load: {0} bytes", sum);
 
             foreach (var desc in descriptors)
             {
-                onStatus.SafeInvoke(string.Format(LocalizationStore.Get("Key_0289"), desc.url)); //Loading bundle info from {0}
+                onStatus.Fire(string.Format(LocalizationStore.Get("Key_0289"), desc.url)); //Loading bundle info from {0}
                 www = new WWW(desc.url);
-                Log.Info("downloading from: {0}", desc.url);
+                Log.Trace("downloading from: {0}", desc.url);
                 yield return www;
                 long curSize = totalLoadedSize;
-                Log.Debug("Bundle {0} downloaded", desc.name);
+                Log.Trace("Bundle {0} downloaded", desc.name);
 
                 if (onData != null)
-                    onData.SafeInvoke(curSize, sum);
+                    onData.Fire(curSize, sum);
 
                 { AssetBundle.UnloadAllAssetBundles(true); }
             }
-            onStatus.SafeInvoke(LocalizationStore.Get("Key_0922")); //Ready!
+            onStatus.Fire(LocalizationStore.Get("Key_0922")); //Ready!
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Text;
-using UnityVKPluginNS.SimpleJSON;
+using SimpleJSON;
 
 namespace UnityVKPluginNS
 {

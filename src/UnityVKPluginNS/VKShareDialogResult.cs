@@ -1,5 +1,5 @@
 using System.Text;
-using UnityVKPluginNS.SimpleJSON;
+using SimpleJSON;
 
 namespace UnityVKPluginNS
 {

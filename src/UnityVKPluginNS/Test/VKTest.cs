@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using UnityEngine;
-using UnityVKPluginNS.SimpleJSON;
+using SimpleJSON;
 
 namespace UnityVKPluginNS.Test
 {
