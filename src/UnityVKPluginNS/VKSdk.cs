@@ -43,7 +43,10 @@ namespace UnityVKPluginNS
             // be lost when a scene changes.
             UnityEngine.Object.DontDestroyOnLoad(mGameObject);
             mMonoBehaviour = mGameObject.AddComponent<VKMonoBehaviour>();
-            mPlatform = mGameObject.AddComponent<VKAndroidCommunicator>();
+            // The native communicator on Android; elsewhere the editor's mock platform.
+            mPlatform = Application.platform == RuntimePlatform.Android
+                ? (IVKPlatform)mGameObject.AddComponent<VKAndroidCommunicator>()
+                : new VKMockPlatform();
 
             mPlatform.OnApiError += HandleOnApiError;
             mPlatform.OnApiResponse += HandleOnApiResponse;
