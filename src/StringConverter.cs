@@ -145,7 +145,7 @@ public static class StringConverter {
     /// <param name="value">String value.</param>
     public static bool IsFloat(string value) {
         float val;
-        return float.TryParse(value, NumberStyles.Integer, Invariant, out val);
+        return float.TryParse(value, NumberStyles.Float, Invariant, out val);
     }
 
     /// <summary>
