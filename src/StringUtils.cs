@@ -79,7 +79,7 @@ public static class StringUtils
 
     // Inserts from the right end leftwards, so earlier insertions don't shift later positions:
     // 1234567 gives "1 234 567".
-    for (int i = (stringBuilder.Length - groupBy); i > 0; i -= groupBy)
+    for (int i = (stringBuilder.Length - groupBy); i > (value < 0 ? 1 : 0); i -= groupBy)
     {
       stringBuilder.Insert(i, separator);
     }

@@ -75,6 +75,7 @@ public class TextTests
         Assert.Equal("123", StringUtils.NormalizeNumber(123));
         Assert.Equal("1 234 567", StringUtils.FormatNumber(1234567));
         Assert.Equal("123,456", StringUtils.FormatNumber(123456, 3, ','));
+        Assert.Equal("-123 456", StringUtils.FormatNumber(-123456));
         Assert.Equal("1-2", StringUtils.Join(new List<int> { 1, 2 }, "-"));
         Assert.Equal("a, b", StringUtils.Join(new[] { "a", "b" }, ", "));
         Assert.Equal(Fruit.Pear, StringUtils.ParseEnum<Fruit>("pear"));
