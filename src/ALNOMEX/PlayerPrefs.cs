@@ -106,7 +106,7 @@ namespace ALNOMEX {
         }
 
         public static bool HasKey(string key) {
-            return _prefsInt.HasKey(key) || _prefsString.HasKey(key) || _prefsFloat.HasKey(key);
+            return _prefsString.HasKey(key) || _prefsInt.HasKey(key) || _prefsFloat.HasKey(key);
         }
 
         public static void Clear() {
