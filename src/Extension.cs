@@ -59,10 +59,11 @@ public static class Extension {
     public static void Store( this IDictionary<string,string> info, BinaryWriter writer )
     {
         writer.WriteFence( dictionaryCountFence );
-        writer.Write7BitEncodedInt( info.Count );
+        var count = info.Count( el => el.Value != null );
+        writer.Write7BitEncodedInt( count );
 
         // An empty dictionary writes no begin or end fence, and Restore returns at the same point.
-        if (info.Count == 0) {
+        if (count == 0) {
             return;
         }
 
