@@ -130,8 +130,7 @@ public class NamePool
     //streaming and pooling info
     List<string> strings = new List<string>();
     /// <summary>
-    /// Lookup for interning. Read fills only the list, so strings that were loaded are not found
-    /// here and interning them again adds duplicates.
+    /// Lookup for interning. Read fills it too, so a loaded string interns to its loaded index.
     /// </summary>
     Dictionary<string, int> sringToIntMap = new Dictionary<string, int>();
 
@@ -196,13 +195,13 @@ public class NamePool
         for (int i = 0; i < count; i++)
         {
             string str = reader.ReadString();
-            strings.Add(str);
+            FindOrCreateStringIndex(str);
         }
     }
 
     /// <summary>
-    /// Mirrors the compact Write. Strings are appended to any already in the pool, so reading into
-    /// a pool that is not empty shifts every index.
+    /// Mirrors the compact Write. Strings are interned after any already in the pool, so reading
+    /// into a pool that is not empty shifts the indices.
     /// </summary>
     public void Read(IReader reader, ReadWriteModeEnum mode, List<Name> linkedNames)
     {
@@ -210,7 +209,7 @@ public class NamePool
         for (int i = 0; i < count; i++)
         {
             string str = reader.ReadString();
-            strings.Add(str);
+            FindOrCreateStringIndex(str);
         }
 
         Func<int> indexreader = () => { return reader.ReadInt32(); };
