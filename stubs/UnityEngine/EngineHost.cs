@@ -62,8 +62,11 @@ namespace UnityEngine
             set { Application.mPlatform = value; }
         }
 
-        /// <summary>The next GUI pass makes the first enabled Button, Toggle or SelectionGrid item with this text return clicked.</summary>
-        public static void Click(string text) { GuiPass.nextClicks.Add(text); }
+        /// <summary>
+        /// The next GUI pass makes the first enabled Button, Toggle or SelectionGrid item with this text return clicked;
+        /// with nth, the one after nth others with this text (e.g. a second "login" button on screen).
+        /// </summary>
+        public static void Click(string text, int nth = 0) { GuiPass.nextClicks.Add((text, nth)); }
 
         /// <summary>The next GUI pass makes its fieldIndex-th TextField or TextArea (0-based, in draw order) return this text.</summary>
         public static void Type(int fieldIndex, string text) { GuiPass.nextTyped[fieldIndex] = text; }

@@ -87,11 +87,12 @@ namespace UnityEngine
     /// </summary>
     internal static class GuiPass
     {
-        internal static List<string> nextClicks = new List<string>();
+        internal static List<(string text, int nth)> nextClicks = new List<(string, int)>();
         internal static Dictionary<int, string> nextTyped = new Dictionary<int, string>();
         internal static string screen = "";
         internal static int depth;
-        static List<string> clicks = new List<string>(), lines = new List<string>();
+        static List<(string text, int nth)> clicks = new List<(string, int)>();
+        static List<string> lines = new List<string>();
         static Dictionary<int, string> typed = new Dictionary<int, string>();
         static int fields;
 
@@ -100,7 +101,7 @@ namespace UnityEngine
         {
             clicks = nextClicks;
             typed = nextTyped;
-            nextClicks = new List<string>();
+            nextClicks = new List<(string, int)>();
             nextTyped = new Dictionary<int, string>();
             lines = new List<string>();
             fields = 0;
@@ -122,7 +123,15 @@ namespace UnityEngine
             End();
         }
 
-        internal static bool Clicked(string text) { return GUI.enabled && clicks.Remove(text); }
+        internal static bool Clicked(string text)
+        {
+            int i = GUI.enabled ? clicks.FindIndex(c => c.text == text) : -1;
+            if (i < 0) return false;
+            int nth = clicks[i].nth;
+            if (nth > 0) clicks[i] = (text, nth - 1);
+            else clicks.RemoveAt(i);
+            return nth == 0;
+        }
 
         internal static string Field(string kind, string text)
         {
