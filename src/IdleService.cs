@@ -1,3 +1,4 @@
+#define AQUALOG
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,7 +28,7 @@ public class IdleService {
     List<Event> events = new List<Event>();
     MonoBehaviour component;
     Coroutine corouting;
-    DateTime stamp;
+    DateTime stamp = DateTime.UtcNow;
 
     public void Reset()
     {
@@ -118,6 +119,7 @@ public class IdleService {
 
             Action<float> callback = e.onTimeout;
             if (e.repeat > 0) {
+                e.issued = true;
                 e.repeat--;
                 if (e.repeat == 0) {
                     events.RemoveAt( i );
