@@ -80,7 +80,7 @@ namespace UnityEngine
     {
         internal static readonly Stopwatch clock = Stopwatch.StartNew();
 
-        public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
+        public static float realtimeSinceStartup { get { return (float)(DateTime.Now - Process.GetCurrentProcess().StartTime).TotalSeconds; } }
     }
 
     /// <summary>Serves what the host registered (EngineHost.RegisterResource).</summary>
