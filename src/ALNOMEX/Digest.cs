@@ -176,9 +176,9 @@ namespace ALNOMEX
         }
         static void SetupLZMA(Encoder e, int dataLen)
         {
-            // Rounded down to a multiple of 1024 and capped at 32768; e.g. 5000 bytes gives 4096,
-            // and under 1024 bytes gives 0.
-            Int32 dictionary = Math.Min((1 << 15), dataLen / 1024 * 1024);
+            // Rounded down to a multiple of 1024, at least 1024 (LZMA refuses 0) and capped at
+            // 32768; e.g. 5000 bytes gives 4096.
+            Int32 dictionary = Math.Min((1 << 15), Math.Max(1 << 10, dataLen / 1024 * 1024));
             Int32 eos = 1; // write "end of stream" marker
 
             Int32 lc = 2; // [0, 8], default 3
