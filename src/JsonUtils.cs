@@ -156,10 +156,10 @@ public static class JsonUtils
   public static JSONClass ToJson(Vector3 v)
   {
     var json = CreateObject();
-    // Components are stored as strings using current culture formatting.
-    json["x"] = v.x.ToString();
-    json["y"] = v.y.ToString();
-    json["z"] = v.z.ToString();
+    // Components are stored as strings in invariant formatting, as ToVector3 reads them.
+    json["x"] = v.x.ToString(System.Globalization.CultureInfo.InvariantCulture);
+    json["y"] = v.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+    json["z"] = v.z.ToString(System.Globalization.CultureInfo.InvariantCulture);
     return json;
   }
 
