@@ -62,6 +62,9 @@ namespace UnityEngine
             set { Application.mPlatform = value; }
         }
 
+        /// <summary>SystemInfo.deviceUniqueIdentifier from now on; null gives this machine's own again.</summary>
+        public static string DeviceUniqueIdentifier { set { SystemInfo.mDeviceId = value; } }
+
         /// <summary>The next GUI pass makes the first enabled Button, Toggle or SelectionGrid item with this text return clicked.</summary>
         public static void Click(string text) { GuiPass.nextClicks.Add(text); }
 
@@ -74,7 +77,7 @@ namespace UnityEngine
         /// <summary>
         /// For test isolation, as a new scene loads: destroys every scene object but those kept by DontDestroyOnLoad
         /// (OnDestroy runs; their coroutines end), drops PlayerPrefs, registered
-        /// resources, host mappings, GUI input and record, and sets the platform back to the default.
+        /// resources, host mappings, GUI input and record, and sets the platform and device id back to the default.
         /// </summary>
         public static void Reset()
         {
@@ -83,6 +86,7 @@ namespace UnityEngine
             Resources.registered.Clear();
             GuiPass.Reset();
             Application.mPlatform = Application.defaultPlatform;
+            SystemInfo.mDeviceId = null;
             ResetWeb();
         }
     }

@@ -58,7 +58,8 @@ namespace UnityEngine
     /// <summary>This machine; with no graphics device, the values Unity gives when it runs without graphics.</summary>
     public static class SystemInfo
     {
-        public static string deviceUniqueIdentifier { get { return Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))); } }
+        internal static string mDeviceId; // set by the host (EngineHost.DeviceUniqueIdentifier)
+        public static string deviceUniqueIdentifier { get { return mDeviceId ?? Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))); } }
         public static string deviceModel { get { return Environment.MachineName; } }
         public static string graphicsDeviceName { get { return "Null Device"; } }
         public static string graphicsDeviceVendor { get { return ""; } }
