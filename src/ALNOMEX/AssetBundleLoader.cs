@@ -75,6 +75,7 @@ namespace ALNOMEX
             {
                 loadedAsset.bundle.Unload(true);
             }
+            mLoadedAssets.Clear();
         }
 
         /// <summary>
@@ -101,13 +102,13 @@ namespace ALNOMEX
                 www = new WWW(desc.url);
                 Log.Trace("downloading from: {0}", desc.url);
                 yield return www;
-                long curSize = totalLoadedSize;
+                long curSize = totalLoadedSize += desc.size;
                 Log.Trace("Bundle {0} downloaded", desc.name);
 
                 if (onData != null)
                     onData.Fire(curSize, sum);
 
-                { AssetBundle.UnloadAllAssetBundles(true); }
+                mLoadedAssets.Add(new LoadedAsset(desc, www.assetBundle));
             }
             onStatus.Fire(LocalizationStore.Get("Key_0922")); //Ready!
         }

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using ALNOMEX;
+using AssetBundles;
+using UnityEngine;
+using Xunit;
+
+public class AssetLoadingTests : IDisposable
+{
+    class Runner : MonoBehaviour { }
+
+    readonly string dir = Directory.CreateTempSubdirectory().FullName;
+    readonly List<string> statuses = new List<string>();
+    readonly List<double[]> progress = new List<double[]>();
+    readonly long[] sizes;
+
+    public AssetLoadingTests()
+    {
+        EngineHost.Reset();
+        var inline = new GameObject("ABManagerInline");
+        inline.AddComponent<ABManagerInline>().assets = new UnityEngine.Object[] { Text("Hero", "inline hero"), null, Text("Both", "inline both") };
+        EngineHost.RegisterResource("ABManagerInline", inline);
+        EngineHost.RegisterResource("Both", Text("Both", "res both"));
+        EngineHost.RegisterResource("Res", Text("Res", "res"));
+
+        var bundles = new[] { "hero", "extra" }.Select(name =>
+        {
+            var path = Path.Combine(dir, name + ".bundle");
+            using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
+            using (var w = new StreamWriter(zip.CreateEntry(name + ".txt").Open())) w.Write("bundle " + name);
+            return new { url = new Uri(path).AbsoluteUri, name, size = new FileInfo(path).Length };
+        }).ToArray();
+        sizes = bundles.Select(b => b.size).ToArray();
+        var list = Path.Combine(dir, "bundles.json");
+        File.WriteAllText(list, System.Text.Json.JsonSerializer.Serialize(bundles));
+        BundlesDescriptionSource.BundlesDescUrl = new Uri(list).AbsoluteUri;
+    }
+
+    public void Dispose() { Directory.Delete(dir, true); }
+
+    static TextAsset Text(string name, string text) { return new TextAsset(text) { name = name }; }
+
+    void Refresh()
+    {
+        statuses.Clear();
+        new GameObject("game").AddComponent<Runner>().StartCoroutine(
+            AssetBundleLoader.RefreshAssets(statuses.Add, (loaded, total) => progress.Add(new[] { loaded, total }), 1));
+        Assert.True(EngineHost.RunUntil(() => statuses.LastOrDefault() == "Key_0922"));
+    }
+
+    [Fact]
+    public void RefreshLoadsEachListedBundle()
+    {
+        Refresh();
+        Assert.Equal(new[] { "Key_0920", "Key_0289", "Key_0289", "Key_0922" }, statuses);
+        double total = sizes[0] + sizes[1];
+        Assert.Equal(new[] { new[] { sizes[0], total }, new[] { total, total } }, progress);
+        Assert.Equal("bundle hero", AssetBundleLoader.LoadTextAsset("Hero").text);
+        Assert.Equal("bundle extra", AssetBundleLoader.LoadTextAsset("extra").text);
+    }
+
+    [Theory]
+    [InlineData("Hero", "bundle hero")]
+    [InlineData("Both", "inline both")]
+    [InlineData("Res", "res")]
+    [InlineData("None", null)]
+    public void TryLoadAssetSearchesBundlesThenInlineThenResources(string name, string text)
+    {
+        Refresh();
+        Assert.Equal(text, AssetBundleLoader.TryLoadAsset<TextAsset>(name)?.text);
+    }
+
+    [Fact]
+    public void MissThrowsAndIsNotContained()
+    {
+        Assert.Throws<ArgumentException>(() => AssetBundleLoader.LoadAsset<TextAsset>("None"));
+        Assert.False(AssetBundleLoader.ContainsAsset("None"));
+        Assert.True(AssetBundleLoader.ContainsAsset("Res"));
+    }
+
+    [Fact]
+    public void UnloadAllUnloadsEveryBundle()
+    {
+        Refresh();
+        var hero = AssetBundleLoader.LoadTextAsset("Hero");
+        AssetBundleLoader.UnloadAll();
+        Assert.True(hero == null);
+        Assert.Equal("inline hero", AssetBundleLoader.LoadTextAsset("Hero").text);
+        Assert.False(AssetBundleLoader.ContainsAsset("extra"));
+        Refresh();
+        Assert.Equal("bundle hero", AssetBundleLoader.LoadTextAsset("Hero").text);
+    }
+
+    [Fact]
+    public void DescriptorReadsItsFields()
+    {
+        var d = AssetBundleDescriptor.LoadFromJson("[{\"url\":\"file:///a\",\"name\":\"a\",\"md5\":\"ff\",\"size\":10,\"contentVersion\":3,\"crc\":4000000000,\"resources\":[\"x\"]},{\"url\":\"file:///b\"}]");
+        Assert.Equal(new[] { "file:///a", "file:///b" }, d.Select(x => x.url));
+        Assert.Equal(("a", "ff", 10L, 3, 4000000000u), (d[0].name, d[0].md5, d[0].size, d[0].contentVersion, d[0].crc));
+    }
+}
