@@ -1,11 +1,9 @@
 // Stand-in for the VK API (https://api.vk.com/method/NAME) and its OAuth sign-in (https://oauth.vk.com/authorize),
 // with the photo upload address and the photo files it hands out. Its state lives in memory.
 using System;
-using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
@@ -43,7 +41,7 @@ namespace Servers
         readonly Dictionary<string, long> mUploadKeys = new Dictionary<string, long>();
         readonly Dictionary<string, Upload> mUploads = new Dictionary<string, Upload>();
         long mNextId = 100;
-        readonly byte[] mAvatar = BlankPng(200, 200);
+        readonly byte[] mAvatar = new UnityEngine.Texture2D(200, 200, UnityEngine.TextureFormat.RGB24, false).EncodeToPNG();
 
         public VkApiServer()
         {
@@ -263,43 +261,6 @@ namespace Servers
                 at = start + next;
             }
             return null;
-        }
-
-        /// <summary>A white RGB PNG of the given size.</summary>
-        static byte[] BlankPng(int width, int height)
-        {
-            var pixels = new byte[(width * 3 + 1) * height];
-            for (int y = 0; y < height; y++)
-                Array.Fill(pixels, (byte)255, y * (width * 3 + 1) + 1, width * 3); // each row starts with filter 0
-            var compressed = new MemoryStream();
-            using (var zlib = new ZLibStream(compressed, CompressionLevel.Optimal, true)) zlib.Write(pixels);
-            var header = new byte[13];
-            BinaryPrimitives.WriteInt32BigEndian(header, width);
-            BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
-            header[8] = 8; // bit depth
-            header[9] = 2; // truecolour
-            var png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-            WriteChunk(png, "IHDR", header);
-            WriteChunk(png, "IDAT", compressed.ToArray());
-            WriteChunk(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        static void WriteChunk(Stream png, string type, byte[] data)
-        {
-            var chunk = new byte[data.Length + 12];
-            BinaryPrimitives.WriteInt32BigEndian(chunk, data.Length);
-            Encoding.ASCII.GetBytes(type, 0, 4, chunk, 4);
-            data.CopyTo(chunk, 8);
-            uint crc = 0xFFFFFFFF; // CRC-32 of type and data
-            for (int i = 4; i < chunk.Length - 4; i++)
-            {
-                crc ^= chunk[i];
-                for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1)));
-            }
-            BinaryPrimitives.WriteUInt32BigEndian(chunk.AsSpan(chunk.Length - 4), ~crc);
-            png.Write(chunk);
         }
     }
 }
