@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityVKPluginNS;
 using Xunit;
@@ -15,22 +14,12 @@ public class VkAndroidTests : IDisposable
 
     public VkAndroidTests()
     {
-        mSdk = FreshSdk(true);
+        VkMockHost.ResetSdk(true);
+        mSdk = VKSdk.instance;
         Console.SetOut(mOut);
     }
 
     public void Dispose() { Console.SetOut(mOldOut); }
-
-    internal static VKSdk FreshSdk(bool android)
-    {
-        var field = typeof(VKSdk).GetField("sInstance", BindingFlags.NonPublic | BindingFlags.Static);
-        var old = (VKSdk)field.GetValue(null);
-        if (old != null) UnityEngine.Object.Destroy(old.monoBehaviour.gameObject);
-        field.SetValue(null, null);
-        EngineHost.Reset();
-        if (android) EngineHost.Platform = RuntimePlatform.Android;
-        return VKSdk.instance;
-    }
 
     void Native(string method, string json)
     {

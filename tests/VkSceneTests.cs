@@ -19,20 +19,28 @@ public abstract class VkMockHost : IDisposable
 
     protected VkMockHost()
     {
-        EngineHost.Reset();
         System.PlayerPrefs.Clear();
-        var sdk = typeof(VKSdk).GetField("sInstance", BindingFlags.NonPublic | BindingFlags.Static);
-        if (sdk.GetValue(null) is VKSdk old) UnityEngine.Object.Destroy(old.monoBehaviour.gameObject);
-        sdk.SetValue(null, null);
+        ResetSdk(false);
         EngineHost.MapHost("https://api.vk.com", mServer.BaseAddress);
         EngineHost.MapHost("https://oauth.vk.com", mServer.BaseAddress);
         Console.SetOut(mOut);
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Console.SetOut(mStdout);
         mServer.Dispose();
+    }
+
+    /// <summary>A new scene, where the next VKSdk.instance is a new SDK (a process-wide singleton with no reset of its own).</summary>
+    internal static void ResetSdk(bool android)
+    {
+        var field = typeof(VKSdk).GetField("sInstance", BindingFlags.NonPublic | BindingFlags.Static);
+        var old = (VKSdk)field.GetValue(null);
+        if (old != null) UnityEngine.Object.Destroy(old.monoBehaviour.gameObject);
+        field.SetValue(null, null);
+        EngineHost.Reset();
+        if (android) EngineHost.Platform = RuntimePlatform.Android;
     }
 
     protected static void Click(string text, int nth = 0)

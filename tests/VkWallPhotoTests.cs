@@ -1,44 +1,35 @@
 using System;
-using System.IO;
 using System.Net.Http;
-using Servers;
 using UnityEngine;
 using UnityVKPluginNS;
 using Xunit;
 
-public class VkWallPhotoTests : IDisposable
+public class VkWallPhotoTests : VkMockHost
 {
-    readonly VkApiServer mServer = new VkApiServer();
-    readonly StringWriter mOut = new StringWriter();
-    readonly TextWriter mOldOut = Console.Out;
-    readonly VKSdk mSdk = VkAndroidTests.FreshSdk(false);
     VKWallPhotoSaver mDone;
 
     public VkWallPhotoTests()
     {
-        EngineHost.MapHost("https://api.vk.com", mServer.BaseAddress);
         VKWallPhotoSaver.OnComplete += OnComplete;
-        Console.SetOut(mOut);
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         VKWallPhotoSaver.OnComplete -= OnComplete;
-        Console.SetOut(mOldOut);
-        mServer.Dispose();
+        base.Dispose();
     }
 
     void OnComplete(VKWallPhotoSaver saver) { mDone = saver; }
 
     VKWallPhotoSaver Save(string fragment)
     {
-        mSdk.Init("1", new[] { "photos" });
-        mSdk.Authorize(new[] { "photos" });
+        VKSdk.instance.Init("1", new[] { "photos" });
+        VKSdk.instance.Authorize(new[] { "photos" });
         EngineHost.Step();
         EngineHost.Type(0, fragment);
         EngineHost.Click("login");
         EngineHost.Step();
-        Assert.True(mSdk.isLoggedIn);
+        Assert.True(VKSdk.instance.isLoggedIn);
         var saver = new VKWallPhotoSaver(new byte[] { 137, 80, 78, 71 });
         saver.StartLoading();
         Assert.True(EngineHost.RunUntil(() => mDone != null));
