@@ -290,6 +290,7 @@ public sealed class InfoStorage : IInfoStorage
             {
                 yield return key;
             }
+            yield break;
         }
 
         var prefix = _prefixName + '.';

@@ -198,10 +198,14 @@ public class StringTemplate {
                                     }
                                 default: {
                                         name.Append(c);
-                                        // A second '{' inside a key restarts scanning, so "{{x}"
-                                        // becomes plain text up to the next '{'.
+                                        // A second '{' inside a key drops what the key gathered and
+                                        // restarts scanning, so "{{x}" becomes plain text up to the next '{'.
                                         if (c == '{') {
                                             state = FSMState.String;
+                                            name.Length = 0;
+                                            templ.Length = 0;
+                                            selectPlural = false;
+                                            emptyString = false;
                                         }
                                         break;
                                     }

@@ -93,12 +93,4 @@ public class AssetLoadingTests : IDisposable
         Refresh();
         Assert.Equal("bundle hero", AssetBundleLoader.LoadTextAsset("Hero").text);
     }
-
-    [Fact]
-    public void DescriptorReadsItsFields()
-    {
-        var d = AssetBundleDescriptor.LoadFromJson("[{\"url\":\"file:///a\",\"name\":\"a\",\"md5\":\"ff\",\"size\":10,\"contentVersion\":3,\"crc\":4000000000,\"resources\":[\"x\"]},{\"url\":\"file:///b\"}]");
-        Assert.Equal(new[] { "file:///a", "file:///b" }, d.Select(x => x.url));
-        Assert.Equal(("a", "ff", 10L, 3, 4000000000u), (d[0].name, d[0].md5, d[0].size, d[0].contentVersion, d[0].crc));
-    }
 }

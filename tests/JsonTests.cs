@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Globalization;
+using System.Linq;
 using ALNOMEX;
+using AssetBundles;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -66,5 +68,17 @@ public class JsonTests
         var text = rows.ToJson();
         Assert.Equal(@"[{""id"":1,""name"":""a\""b""},{""2"":1.5}]", text);
         Assert.Equal(JsonHelper.FormatJsonString(text), rows.ToJson(true));
+    }
+
+    [Fact]
+    public void DescriptorReadsItsFields()
+    {
+        var d = AssetBundleDescriptor.LoadFromJson("[{\"url\":\"file:///a\",\"name\":\"a\",\"md5\":\"ff\",\"size\":10,\"contentVersion\":3,\"crc\":4000000000,\"resources\":[\"hero.prefab\",\"map.txt\"]},{\"url\":\"file:///b\"}]");
+        Assert.Equal(new[] { "file:///a", "file:///b" }, d.Select(x => x.url));
+        Assert.Equal(("a", "ff", 10L, 3, 4000000000u), (d[0].name, d[0].md5, d[0].size, d[0].contentVersion, d[0].crc));
+        Assert.Equal(new[] { "hero.prefab", "map.txt" }, d[0].resources);
+        Assert.Null(d[1].resources);
+        d[1].resources = new[] { "x" };
+        Assert.Equal(new[] { "x" }, d[1].resources);
     }
 }

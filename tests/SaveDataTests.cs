@@ -119,6 +119,14 @@ public class InfoStorageTests
     }
 
     [Fact]
+    public void KeysWithoutPrefixComeBackOnceUnchanged()
+    {
+        data["a"] = "1";
+        data[".b"] = "2";
+        Assert.Equal(new[] { "a", ".b" }, root.GetKeys());
+    }
+
+    [Fact]
     public void BadNamesAndWritesWithoutWriteAccessThrow()
     {
         root.SetValue("flag", false);

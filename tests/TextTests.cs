@@ -102,6 +102,14 @@ public class TextTests
         Assert.Contains("17 position near ' see {name and '", e.Message);
     }
 
+    [Fact]
+    public void SecondBraceInKeyDropsWhatTheKeyGathered()
+    {
+        var values = new { x = "X", y = "Y" };
+        Assert.Equal("{{x} and Y", new StringTemplate("{{x} and {y}").ToString(values));
+        Assert.Equal("{~{x} then Y", new StringTemplate("{~{x} then {y}").ToString(values));
+    }
+
     [Theory]
     [InlineData(21, "one")]
     [InlineData(-21, "one")]

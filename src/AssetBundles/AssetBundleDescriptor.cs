@@ -104,7 +104,9 @@ namespace AssetBundles
         {
             get
             {
-                return (string[])base["resources"];
+                // LoadFromJson holds the JSON array as MiniJSON gives it, a List<object>.
+                var list = base["resources"] as List<object>;
+                return list != null ? list.ConvertAll(r => (string)r).ToArray() : (string[])base["resources"];
             }
             set
             {
