@@ -105,8 +105,9 @@ namespace AssetBundles
             get
             {
                 // LoadFromJson holds the JSON array as MiniJSON gives it, a List<object>.
-                var list = base["resources"] as List<object>;
-                return list != null ? list.ConvertAll(r => (string)r).ToArray() : (string[])base["resources"];
+                var value = base["resources"];
+                var list = value as List<object>;
+                return list != null ? list.ConvertAll(r => (string)r).ToArray() : (string[])value;
             }
             set
             {
