@@ -21,7 +21,7 @@ public class ABManagerInline : MonoBehaviour
     /// </summary>
     public static void ForEachComponentsInLoadedAssets<T>(Action<GameObject, T> onComponen) where T : Component
     {
-        foreach (var asset in GetAssets())
+        foreach (var asset in GetAssets() ?? new Object[0])
         {
             GameObject go = asset as GameObject;
             if (go == null) continue;
@@ -37,7 +37,7 @@ public class ABManagerInline : MonoBehaviour
     /// </summary>
     public static Object GetAsset(string name)
     {
-        foreach (var asset in GetAssets())
+        foreach (var asset in GetAssets() ?? new Object[0])
         {
             if (asset == null) continue;
             if (asset.name == name)

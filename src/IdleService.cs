@@ -99,7 +99,8 @@ public class IdleService {
     private void StartTimout() {
         if (events.Count > 0 && corouting == null) {
             float elapsed = CheckTimeout();
-            if (events.Count > 0) {
+            // A callback that calls Add has started the coroutine already.
+            if (events.Count > 0 && corouting == null) {
                 float duration = CalcDuration( elapsed);
                 if (duration < float.MaxValue) {
                     corouting = component.StartCoroutine( StartTimeoutCo( duration ) );

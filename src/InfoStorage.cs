@@ -284,6 +284,7 @@ public sealed class InfoStorage : IInfoStorage
     /// </summary>
     public IEnumerable<string> GetKeys()
     {
+        if (_data == null) yield break;
         if (String.IsNullOrEmpty(_prefixName))
         {
             foreach (var key in _data.Keys)

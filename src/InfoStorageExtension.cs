@@ -68,10 +68,9 @@ public static class InfoStorageExtension {
     /// This method just does not set value to the name if value is 0.
     /// </summary>
     public static void SetNotDefaultValue(this IInfoStorage storage, string name, long value) {
-        // Stored as a float, so values above 2^24 lose precision. For example, 16777217 is stored
-        // as 16777216.
+        // Stored as its invariant digits, so every long keeps its exact value.
         if (value != default(long))
-            storage.SetValue(name, (float)value);
+            storage.SetValue(name, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
     }
 
     /// <summary>

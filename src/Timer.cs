@@ -26,17 +26,26 @@ public static class Timer {
     }
 
     /// <summary>
-    /// Holds the same enumerator for stop and restart. Restarting resumes it where it stopped; once
-    /// it has finished, it does not run the action again.
+    /// Restarting waits out the whole delay again; once the action has run, it does not run it
+    /// again.
     /// </summary>
     private class Control : IControl {
         private MonoBehaviour component;
         private IEnumerator routine;
-        private bool stopped;
+        private bool stopped = true;
+        private float seconds;
+        private System.Action action;
+        private bool fired;
 
-        public Control(MonoBehaviour component, IEnumerator routine) {
+        public Control(MonoBehaviour component, float seconds, System.Action action) {
             this.component = component;
-            this.routine = routine;
+            this.seconds = seconds;
+            this.action = action;
+        }
+
+        private void Fire() {
+            fired = true;
+            action();
         }
 
         public void Stop() {
@@ -49,6 +58,9 @@ public static class Timer {
 
         public void Restart() {
             Stop();
+            if (!fired) {
+                routine = DelayCoroutine(seconds, Fire);
+            }
             component.StartCoroutine(routine);
             stopped = false;
         }
@@ -133,7 +145,7 @@ public static class Timer {
     }
 
     /// <summary>
-    /// Invoke action after specified delay, allow suspend timer. To continue timer call Restart().
+    /// Invoke action after specified delay, allow suspend timer. To run the whole delay again call Restart().
     /// Calling Restart() for a running timer is safe.
     /// </summary>
     /// <returns>Timer control.</returns>
@@ -146,13 +158,13 @@ public static class Timer {
             if (action == null) {
                     return null;
             }
-            var routine = DelayCoroutine(seconds, action);
-            component.StartCoroutine(routine);
-            return new Control(component, routine);
+            var control = new Control(component, seconds, action);
+            control.Restart();
+            return control;
     }
 
     /// <summary>
-    /// Invoke action after specified delay, allow suspend timer. To continue timer call Restart().
+    /// Invoke action after specified delay, allow suspend timer. To run the whole delay again call Restart().
     /// Calling Restart() for a running timer is safe.
     /// </summary>
     /// <returns>Timer control.</returns>

@@ -41,8 +41,8 @@ public static class UnityExtension
     {
         var isSubclass = false;
         // Walks base types and includes type itself. Interfaces are never matched, and an
-        // interface type reaches null instead of object.
-        for (var parent = type; parent != typeof(object); parent = parent.GetBaseType())
+        // interface type ends at null instead of object.
+        for (var parent = type; parent != null && parent != typeof(object); parent = parent.GetBaseType())
         {
             if (parent == typeParent)
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using ALNOMEX;
 using AssetBundles;
 using UnityEngine;
@@ -20,6 +21,7 @@ public class AssetLoadingTests : IDisposable
     public AssetLoadingTests()
     {
         EngineHost.Reset();
+        typeof(ABManagerInline).GetField("mAssets", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         var inline = new GameObject("ABManagerInline");
         inline.AddComponent<ABManagerInline>().assets = new UnityEngine.Object[] { Text("Hero", "inline hero"), null, Text("Both", "inline both") };
         EngineHost.RegisterResource("ABManagerInline", inline);
@@ -79,6 +81,13 @@ public class AssetLoadingTests : IDisposable
         Assert.Throws<ArgumentException>(() => AssetBundleLoader.LoadAsset<TextAsset>("None"));
         Assert.False(AssetBundleLoader.ContainsAsset("None"));
         Assert.True(AssetBundleLoader.ContainsAsset("Res"));
+    }
+
+    [Fact]
+    public void WithoutTheInlineListLookupsGoOnToResources()
+    {
+        EngineHost.RegisterResource("ABManagerInline", new GameObject("bare"));
+        Assert.Equal("res both", AssetBundleLoader.LoadTextAsset("Both").text);
     }
 
     [Fact]

@@ -48,6 +48,8 @@ public class GeometryTests
 
         Assert.True(Equal(BoundPoly2d.CopyFrom(square), square) && Equal(new BoundPoly2d(), new BoundPoly2d()));
         Assert.False(Equal(new BoundPoly2d(), square) || Equal(Poly(Vector3.zero, 0, 0, 2, 0, 2, 2), square));
+        square.RuntimeInit(new GameObject("moved").transform, new[] { V(0, 0), V(4, 0), V(4, 4), V(2, 5), V(0, 4), V(0, 2) });
+        Assert.True(square.IsPointInside(V(3.8f, 3.8f)));
     }
 
     [Fact]
@@ -137,5 +139,6 @@ public class GeometryTests
     {
         Assert.True(DefaultComparers.ComparerVector2.Equals(V(1, 1), V(1, 1.000001f)));
         Assert.False(DefaultComparers.ComparerVector2.Equals(V(1, 1), V(1, 1.1f)));
+        Assert.Single(new System.Collections.Generic.HashSet<Vector2>(new[] { V(1, 1), V(1, 1.000001f) }, DefaultComparers.ComparerVector2));
     }
 }

@@ -53,6 +53,18 @@ public class LoggingTests
     }
 
     [Fact]
+    public void RingCanBeReadWhileAWorkerLogs()
+    {
+        Capture(() =>
+        {
+            var worker = new System.Threading.Thread(() => { for (int i = 0; i < 100000; i++) Log.Trace("w"); });
+            worker.Start();
+            while (worker.IsAlive) Log.GetLog();
+        });
+        Assert.Equal(100, Lines(Log.GetLog()).Length);
+    }
+
+    [Fact]
     public void ContextIsWrittenOnLeave()
     {
         var o = Capture(() =>

@@ -116,6 +116,8 @@ public class InfoStorageTests
         Assert.Null(root.GetChild("none"));
         root.GetChild("hero", false).SetValue("hp", (string)null);
         Assert.False(data.ContainsKey("hero.hp"));
+        root.SetNotDefaultValue("xp", 16777217L);
+        Assert.Equal("16777217", data["xp"]);
     }
 
     [Fact]
@@ -124,6 +126,7 @@ public class InfoStorageTests
         data["a"] = "1";
         data[".b"] = "2";
         Assert.Equal(new[] { "a", ".b" }, root.GetKeys());
+        Assert.Empty(new InfoStorage(null, null, true).GetKeys());
     }
 
     [Fact]

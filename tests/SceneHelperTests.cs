@@ -204,6 +204,7 @@ public class UnityExtensionTests
     [InlineData(typeof(MonoBehaviour), typeof(Component), true)]
     [InlineData(typeof(MonoBehaviour), typeof(MonoBehaviour), true)]
     [InlineData(typeof(Component), typeof(MonoBehaviour), false)]
+    [InlineData(typeof(IDisposable), typeof(Component), false)]
     public void IsChildOfWalksBaseTypes(Type type, Type parent, bool expected)
     {
         Assert.Equal(expected, type.IsChildOf(parent));

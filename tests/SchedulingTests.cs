@@ -72,7 +72,7 @@ public class SchedulingTests
     }
 
     [Fact]
-    public void ControlledDelayStopsAndResumesRunningOnce()
+    public void ControlledDelayStopsAndRestartsRunningOnce()
     {
         int ran = 0;
         var timer = Timer.DelayControlled(0.02f, () => ran++);
@@ -86,6 +86,12 @@ public class SchedulingTests
         timer.Stop();
         timer.Restart();
         EngineHost.RunUntil(() => false, 0.05f);
+        Assert.Equal(1, ran);
+        var later = Timer.DelayControlled(0.3f, () => ran++);
+        EngineHost.Step();
+        EngineHost.Step();
+        later.Restart();
+        EngineHost.Step();
         Assert.Equal(1, ran);
         Assert.Null(Timer.DelayControlled(0.02f, null));
     }

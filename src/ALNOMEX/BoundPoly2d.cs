@@ -79,6 +79,7 @@ namespace ALNOMEX {
 		/// </summary>
 		public void Init(Vector3[] vertices) {
             mHullVertices = new Vector2[vertices.Length];
+            mReindexer = null;
             for (int i = 0, length = vertices.Length; i < length; i++) {
                 mHullVertices[i] = vertices[i];
             }
@@ -87,6 +88,7 @@ namespace ALNOMEX {
 		public void Init(Vector2[] vertices) {
 			var length = vertices.Length;
             mHullVertices = new Vector2[length];
+            mReindexer = null;
             Array.Copy(vertices, mHullVertices, length);
 		}
 
@@ -97,6 +99,7 @@ namespace ALNOMEX {
 		public void RuntimeInit(Transform holderTransform, Vector3[] vertices) {
 			mHolderTransform = holderTransform;
 			mHullVertices = new Vector2[vertices.Length];
+			mReindexer = null;
 			for (int i = 0, length = vertices.Length; i < length; i++) {
 				mHullVertices[i] = vertices[i];
 			}
@@ -106,6 +109,7 @@ namespace ALNOMEX {
 			mHolderTransform = holderTransform;
 			var length = vertices.Length;
 			mHullVertices = new Vector2[length];
+			mReindexer = null;
 			Array.Copy(vertices, mHullVertices, length);
 		}
 

@@ -186,8 +186,7 @@ namespace ALNOMEX
         {
             const int MaxStrings = 100;
             /// <summary>
-            /// The queue has no locking; concurrent logging from several threads relies on callers
-            /// not racing.
+            /// Adding and building lock the queue, so several threads may log at once.
             /// </summary>
             static Queue<Action<StringBuilder>> mStringsLog = new Queue<Action<StringBuilder>>();
 
@@ -216,38 +215,44 @@ namespace ALNOMEX
             {
                 if (log == null)
                     return;
-                // At exactly 100 entries the oldest is dropped before adding, so the count never
-                // goes above 100.
-                if (mStringsLog.Count == MaxStrings)
+                lock (mStringsLog)
                 {
-                    mStringsLog.Dequeue();
+                    // At exactly 100 entries the oldest is dropped before adding, so the count never
+                    // goes above 100.
+                    if (mStringsLog.Count == MaxStrings)
+                    {
+                        mStringsLog.Dequeue();
+                    }
+                    mStringsLog.Enqueue(log);
                 }
-                mStringsLog.Enqueue(log);
             }
 
             public static void BuildStrings(StringBuilder bld, bool reverse = false)
             {
-                if (!reverse)
+                lock (mStringsLog)
                 {
-                    // ForEach on a Queue is not a BCL member and must come from an extension
-                    // defined elsewhere in the project.
-                    mStringsLog.ForEach(x =>
+                    if (!reverse)
                     {
-                        x(bld);
+                        // ForEach on a Queue is not a BCL member and must come from an extension
+                        // defined elsewhere in the project.
+                        mStringsLog.ForEach(x =>
+                        {
+                            x(bld);
 
-                    });
-                }
-                else
-                {
-                    // The queue is copied so that a reversed listing, newest first, leaves the
-                    // stored order untouched.
-                    var list = new List<Action<StringBuilder>>(mStringsLog);
-                    list.Reverse();
-                    list.ForEach(x =>
+                        });
+                    }
+                    else
                     {
-                        x(bld);
-                    });
+                        // The queue is copied so that a reversed listing, newest first, leaves the
+                        // stored order untouched.
+                        var list = new List<Action<StringBuilder>>(mStringsLog);
+                        list.Reverse();
+                        list.ForEach(x =>
+                        {
+                            x(bld);
+                        });
 
+                    }
                 }
             }
 

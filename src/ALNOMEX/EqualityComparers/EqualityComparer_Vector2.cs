@@ -11,8 +11,12 @@ namespace ALNOMEX.EqualityComparers {
             return x == y;
         }
 
+        /// <summary>
+        /// Near-equal vectors must hash alike, and nearness chains from one vector to the next, so
+        /// every vector hashes alike.
+        /// </summary>
         public int GetHashCode(Vector2 obj) {
-            return obj.GetHashCode();
+            return 0;
         }
     }
 }

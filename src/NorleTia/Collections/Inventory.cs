@@ -27,7 +27,7 @@ namespace NorleTia.Collections {
         }
 
         IEnumerator IEnumerable.GetEnumerator() {
-            return _container.GetEnumerator();
+            return GetEnumerator();
         }
 
         public event Action<Tk> ItemAdded;
