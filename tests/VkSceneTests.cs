@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
@@ -106,6 +107,11 @@ public class VkMockPlatformTests : VkMockHost
         VKSdk.instance.Request("users.get", null, (r, e) => name = r.json[0]["first_name"]);
         Assert.True(EngineHost.RunUntil(() => name != null));
         Assert.Equal("Ivan", name);
+
+        VKError echo = null;
+        VKSdk.instance.Request("apps.sendRequest", new Dictionary<string, string> { ["user_id"] = "6", ["text"] = "Tom & Jerry = друзья" }, (r, e) => echo = e);
+        Assert.True(EngineHost.RunUntil(() => echo != null));
+        Assert.Contains("{\"key\":\"text\",\"value\":\"Tom & Jerry = друзья\"}", echo.errorMessage);
     }
 
     [Theory]

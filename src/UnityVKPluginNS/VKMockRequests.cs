@@ -49,7 +49,7 @@ namespace UnityVKPluginNS
 				{
 					parametersStrBuilder.Append(param.Key);
 					parametersStrBuilder.Append('=');
-					parametersStrBuilder.Append(param.Value);
+					parametersStrBuilder.Append(Uri.EscapeDataString(param.Value));
 					parametersStrBuilder.Append('&');
 				}
 			}
