@@ -67,6 +67,7 @@ namespace UnityVKPluginNS
 
 			// A network error, an "error" object and a body with neither key all end up on
 			// OnApiError with code 0 and the text as the message.
+			VKResponse response = null;
 			try
 			{
 				if(!string.IsNullOrEmpty(www.error))
@@ -80,9 +81,7 @@ namespace UnityVKPluginNS
 				// "response" is checked first, so its presence alone decides success.
 				if (responseJson != null)
 				{
-					VKResponse response = new VKResponse(null, responseJson);
-
-					mApiResponse(requestID, response);
+					response = new VKResponse(null, responseJson);
 				}
 				else
 				{
@@ -103,6 +102,15 @@ namespace UnityVKPluginNS
 				VKError error = new VKError(0, null, null, e.Message);
 
 				mApiError(requestID, error);
+			}
+			finally
+			{
+				www.Dispose();
+			}
+
+			if(response != null)
+			{
+				mApiResponse(requestID, response);
 			}
 		}
 	}

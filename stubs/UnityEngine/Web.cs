@@ -54,6 +54,7 @@ namespace UnityEngine
         public string error { get { return mError; } }
         public byte[] bytes { get { return mBytes ?? new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
+        public void Dispose() { }
 
         /// <summary>Size from the PNG header; other data gives Unity's 8x8 placeholder size.</summary>
         public Texture2D texture
