@@ -194,6 +194,7 @@ namespace UnityVKPluginNS
                 Debug.LogError("[VKWallPhotoSaver] StartUploading() www error: " + www.error);
                 this.ToCompleteState(true);
             }
+            www.Dispose();
         }
 
         private void SavePhotoPost()
@@ -227,13 +228,14 @@ namespace UnityVKPluginNS
                 JSONNode photoData = response.json[0];
                 mPhotoID = GetStrValueOrThrowException(photoData, KEY_ID);
                 mOwnerID = GetStrValueOrThrowException(photoData, KEY_OWNER_ID);
-                ToCompleteState(false);
             }
             catch (Exception e)
             {
                 Debug.LogException(e);
                 this.ToCompleteState(true);
+                return;
             }
+            ToCompleteState(false);
         }
 
         private void ToCompleteState(bool error)
