@@ -132,8 +132,7 @@ namespace UnityVKPluginNS
 
                 mUserID = GUILayout.TextField(mUserID, minHeightOption);
 
-                // Same parsing when the fragment is pasted into the user id field; here nothing
-                // after user_id is trimmed.
+                // Same parsing when the fragment is pasted into the user id field.
                 if (mUserID.Contains("access_token=") && mUserID.Contains("user_id="))
                 {
                     string tokenValue = mUserID.Remove(0, mUserID.IndexOf("access_token="));
@@ -141,6 +140,10 @@ namespace UnityVKPluginNS
                     tokenValue = tokenValue.Replace("access_token=", string.Empty);
 
                     string userIDValue = mUserID.Remove(0, mUserID.IndexOf("user_id="));
+                    if (userIDValue.Contains("&email="))
+                    {
+                        userIDValue = userIDValue.Remove(userIDValue.IndexOf("&email="));
+                    }
                     userIDValue = userIDValue.Replace("user_id=", string.Empty);
 
                     mToken = tokenValue;
