@@ -112,6 +112,9 @@ namespace UnityVKPluginNS.Test
 						AddMessage("call logout");
 
 						VKSdk.instance.ForceLogout();
+						mUserAvatar = null;
+						mAppFriendsIDs = null;
+						mInviteFriendsIDs = null;
 					}
 				}
 				else
@@ -299,7 +302,11 @@ namespace UnityVKPluginNS.Test
 
 			yield return www;
 
-			mUserAvatar = www.texture;
+			if(string.IsNullOrEmpty(www.error))
+			{
+				mUserAvatar = www.texture;
+			}
+			www.Dispose();
 		}
 
 		private void DrawGetFriendsSection()
@@ -391,17 +398,18 @@ namespace UnityVKPluginNS.Test
 			{
 				Dictionary<string, string> requestParams = new Dictionary<string, string>();
 
-				// The toggle picks the list type. It is read again when the answer arrives, so its
-				// value at that moment decides which array is filled.
+				// The toggle picks the list type, and its value at the press decides which array
+				// the answer fills.
+				bool inviteList = mGetInviteList;
 				requestParams.Add("type", mGetInviteList ? "invite" : "request");
 
-				VKSdk.instance.Request("apps.getFriendsList", requestParams, OnFriendsGetList);
+				VKSdk.instance.Request("apps.getFriendsList", requestParams, (response, error) => OnFriendsGetList(response, error, inviteList));
 			}
 
 			GUILayout.EndHorizontal();
 		}
 
-		private void OnFriendsGetList(VKResponse response, VKError error)
+		private void OnFriendsGetList(VKResponse response, VKError error, bool inviteList)
 		{
 			LogRequestCallback("[OnFriendsGetList]", response, error);
 
@@ -409,13 +417,15 @@ namespace UnityVKPluginNS.Test
 
 			JSONArray friendsJson = response.json["items"].AsArray;
 
-			if(mGetInviteList)
+			if(inviteList)
 			{
 				FillFriendsIDs(ref mInviteFriendsIDs, friendsJson);
+				mSelectedInviteFriendsIndex = 0;
 			}
 			else
 			{
 				FillFriendsIDs(ref mAppFriendsIDs, friendsJson);
+				mSelectedAppFriendIndex = 0;
 			}
 		}
 
