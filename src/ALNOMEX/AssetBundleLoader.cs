@@ -91,6 +91,7 @@ namespace ALNOMEX
             // Yielding the WWW suspends the coroutine until the download finishes.
             yield return www;
             List<AssetBundleDescriptor> descriptors = AssetBundleDescriptor.LoadFromJson(www.text);
+            www.Dispose();
             var sum = descriptors.Sum(x => x.size);
 
             long totalLoadedSize = 0;
@@ -109,6 +110,7 @@ namespace ALNOMEX
                     onData.Fire(curSize, sum);
 
                 mLoadedAssets.Add(new LoadedAsset(desc, www.assetBundle));
+                www.Dispose();
             }
             onStatus.Fire(LocalizationStore.Get("Key_0922")); //Ready!
         }

@@ -211,14 +211,16 @@ namespace ALNOMEX {
                     var request = createRequest(commands, commandTypeAsync, sessionId, address);
                     while (!request.isDone) {
                         // The timeout is measured from the moment the request is made, in game
-                        // frames. The WWW is left undisposed.
+                        // frames.
                         if (craftRequest.Elapsed > timeout) {
+                            request.Dispose();
                             parseResponce(null, onResult);
                             yield break;
                         }
                         yield return null;
                     }
                     parseResponce(request, onResult);
+                    request.Dispose();
                 } finally {
                     asyncResult.IsCompleted = true;
                 }
