@@ -72,14 +72,15 @@ public static class JsonUtils
   }
 
   /// <summary>
-  /// Values are written with ToString, so numbers and bools appear raw unless quoteValues is set.
+  /// Values are written with ToString, numbers in invariant form, so numbers and bools appear raw
+  /// unless quoteValues is set.
   /// </summary>
   public static string MakeJsonArray<T>(T[] arr, bool quoteValues = false)
   {
     var list = new List<string>();
 
     foreach (var item in arr)
-      list.Add(item.ToString());
+      list.Add(item is System.IFormattable formattable ? formattable.ToString(null, System.Globalization.CultureInfo.InvariantCulture) : item.ToString());
 
     return MakeJsonArray(list, quoteValues);
   }

@@ -44,8 +44,9 @@ public class JsonTests
     }
 
     [Fact]
-    public void Vector3RoundTripsUnderCommaCulture() => UnderCommaCulture(() =>
+    public void Vector3AndArraysStayInvariantUnderCommaCulture() => UnderCommaCulture(() =>
     {
+        Assert.Equal("[1.5, 2.25]", JsonUtils.MakeJsonArray(new[] { 1.5f, 2.25f }));
         var json = JsonUtils.ToJson(new Vector3(1.5f, -2f, 0.25f));
         Assert.Equal("1.5", json["x"].Value);
         var v = JSON.Parse(json.ToString()).ToVector3();
