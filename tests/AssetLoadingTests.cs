@@ -28,7 +28,7 @@ public class AssetLoadingTests : IDisposable
         EngineHost.RegisterResource("Both", Text("Both", "res both"));
         EngineHost.RegisterResource("Res", Text("Res", "res"));
 
-        var bundles = new[] { "hero", "extra" }.Select(name =>
+        var bundles = new[] { "hero", "items" }.Select(name =>
         {
             var path = Path.Combine(dir, name + ".bundle");
             using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
@@ -61,7 +61,18 @@ public class AssetLoadingTests : IDisposable
         double total = sizes[0] + sizes[1];
         Assert.Equal(new[] { new[] { sizes[0], total }, new[] { total, total } }, progress);
         Assert.Equal("bundle hero", AssetBundleLoader.LoadTextAsset("Hero").text);
-        Assert.Equal("bundle extra", AssetBundleLoader.LoadTextAsset("extra").text);
+        Assert.Equal("bundle items", AssetBundleLoader.LoadTextAsset("items").text);
+        JsonTests.UnderCulture(new System.Globalization.CultureInfo("tr-TR"), () => Assert.Equal("bundle items", AssetBundleLoader.LoadTextAsset("Items").text));
+    }
+
+    [Fact]
+    public void ABundleThatFailsToDownloadIsLeftOut()
+    {
+        AssetBundleLoader.UnloadAll();
+        File.Delete(Path.Combine(dir, "items.bundle"));
+        Refresh();
+        Assert.False(AssetBundleLoader.ContainsAsset("items"));
+        AssetBundleLoader.UnloadAll();
     }
 
     [Theory]
@@ -98,7 +109,7 @@ public class AssetLoadingTests : IDisposable
         AssetBundleLoader.UnloadAll();
         Assert.True(hero == null);
         Assert.Equal("inline hero", AssetBundleLoader.LoadTextAsset("Hero").text);
-        Assert.False(AssetBundleLoader.ContainsAsset("extra"));
+        Assert.False(AssetBundleLoader.ContainsAsset("items"));
         Refresh();
         Assert.Equal("bundle hero", AssetBundleLoader.LoadTextAsset("Hero").text);
     }

@@ -60,6 +60,12 @@ public class BackendTests : IDisposable
         EngineHost.RunUntil(() => !worker.IsAlive);
         Assert.Equal(CommandStatus.Ok, r.Status);
         Assert.Equal("/api?async=0", r.Answer["path"]);
+        var pending = backend.InvokeAsync(pack, answer => r = answer, true);
+        bool done = false;
+        worker = new Thread(() => done = pending.AsyncWaitHandle.WaitOne(Timeout.Infinite));
+        worker.Start();
+        EngineHost.RunUntil(() => !worker.IsAlive);
+        Assert.True(done);
     }
 
     [Fact]

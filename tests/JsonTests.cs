@@ -35,10 +35,15 @@ public class JsonTests
 
     internal static void UnderCommaCulture(Action test)
     {
-        var culture = CultureInfo.CurrentCulture;
         var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
         comma.NumberFormat.NumberDecimalSeparator = ",";
-        CultureInfo.CurrentCulture = comma;
+        UnderCulture(comma, test);
+    }
+
+    internal static void UnderCulture(CultureInfo other, Action test)
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = other;
         try { test(); }
         finally { CultureInfo.CurrentCulture = culture; }
     }

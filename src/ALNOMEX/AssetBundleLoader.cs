@@ -109,7 +109,9 @@ namespace ALNOMEX
                 if (onData != null)
                     onData.Fire(curSize, sum);
 
-                mLoadedAssets.Add(new LoadedAsset(desc, www.assetBundle));
+                // A bundle that failed to download is left out, so lookups go on to the other sources.
+                if (www.assetBundle != null)
+                    mLoadedAssets.Add(new LoadedAsset(desc, www.assetBundle));
                 www.Dispose();
             }
             onStatus.Fire(LocalizationStore.Get("Key_0922")); //Ready!
@@ -140,7 +142,7 @@ namespace ALNOMEX
         /// </summary>
         public static T TryLoadAsset<T>(string name) where T : UnityEngine.Object
         {
-            var nameL = name.ToLower();
+            var nameL = name.ToLowerInvariant();
             // A bundle qualifies only if its descriptor name equals the lowercased asset name.
             LoadedAsset loadedAsset = mLoadedAssets.Find(x => x.name == nameL);
             if (loadedAsset != null && loadedAsset.Contains(nameL))

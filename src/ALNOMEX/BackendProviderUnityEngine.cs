@@ -154,7 +154,7 @@ namespace ALNOMEX {
                         var sw = new Stopwatch();
                         sw.Start();
                         while (!mResult.IsCompleted) {
-                            if (sw.Elapsed > timeout) {
+                            if (timeout != Timeout.InfiniteTimeSpan && sw.Elapsed > timeout) {
                                 return false;
                             }
 
