@@ -110,8 +110,9 @@ namespace ALNOMEX
                     onData.Fire(curSize, sum);
 
                 // A bundle that failed to download is left out, so lookups go on to the other sources.
-                if (www.assetBundle != null)
-                    mLoadedAssets.Add(new LoadedAsset(desc, www.assetBundle));
+                var bundle = www.assetBundle;
+                if (bundle != null)
+                    mLoadedAssets.Add(new LoadedAsset(desc, bundle));
                 www.Dispose();
             }
             onStatus.Fire(LocalizationStore.Get("Key_0922")); //Ready!
