@@ -140,29 +140,29 @@ public static class Extension {
     /// </summary>
     public static void Write7BitEncodedInt( this BinaryWriter writer, int value )
     {
-        uint num = (uint)value;
-        while (num >= 0x80u) {
-            writer.Write( (byte)(num | 0x80u) );
-            num = num >> 7;
+        uint rest = (uint)value;
+        while (rest >= 0x80u) {
+            writer.Write( (byte)(rest | 0x80u) );
+            rest = rest >> 7;
         }
-        writer.Write( (byte)num );
+        writer.Write( (byte)rest );
     }
 
     public static int Read7BitEncodedInt( this BinaryReader reader )
     {
-        byte num;
-        int num2 = 0;
-        int num3 = 0;
+        byte b;
+        int value = 0;
+        int shift = 0;
         do {
             // At most 5 bytes (shifts 0 to 28) are accepted. A sixth continuation byte throws.
-            if (num3 == 35) {
+            if (shift == 35) {
                 throw new FormatException( "Format_Bad7BitInt32" );
             }
-            num = reader.ReadByte();
-            num2 |= (num & 127) << num3;
-            num3 += 7;
-        } while ((num & 128) != 0);
-        return num2;
+            b = reader.ReadByte();
+            value |= (b & 127) << shift;
+            shift += 7;
+        } while ((b & 128) != 0);
+        return value;
     }
 
     public static bool TryGetRandomElement<T>( this IList<T> collection, out T element )
