@@ -234,9 +234,9 @@ public static class StringConverter {
     public static string ToCSV<T>(IEnumerable<T> arr, string separator = ",", Converter<T, string> converter = null, string nullValue = "null") {
         StringBuilder res = new StringBuilder();
 
-        foreach (T swd in arr) {
+        foreach (T entry in arr) {
             // convert each entry in the array to a string representation
-            string item = converter == null ? (swd == null ? nullValue : swd.ToString()) : converter(swd);
+            string item = converter == null ? (entry == null ? nullValue : entry.ToString()) : converter(entry);
 
             // append separator and add to result
             if (res.Length > 0) res.Append(separator);

@@ -347,8 +347,8 @@ public class StringTemplate {
     /// </summary>
     public string ToString(object parameters) {
         var dic = new Dictionary<string, object>();
-        var type = parameters.GetType().GetProperties();
-        foreach (var prop in type) {
+        var properties = parameters.GetType().GetProperties();
+        foreach (var prop in properties) {
             dic[prop.Name] = prop.GetValue(parameters, null);
         }
         return ToString(dic);

@@ -206,13 +206,13 @@ namespace ALNOMEX {
             /// </summary>
             private IEnumerator Worker(AsyncResult asyncResult,
                     CommandsPack commands, Action<BackEndResult> onResult, bool commandTypeAsync, TimeSpan timeout, string sessionId, Uri address) {
-                var craftRequest = Stopwatch.StartNew();
+                var requestStopwatch = Stopwatch.StartNew();
                 try {
                     var request = createRequest(commands, commandTypeAsync, sessionId, address);
                     while (!request.isDone) {
                         // The timeout is measured from the moment the request is made, in game
                         // frames.
-                        if (craftRequest.Elapsed > timeout) {
+                        if (requestStopwatch.Elapsed > timeout) {
                             request.Dispose();
                             parseResponce(null, onResult);
                             yield break;

@@ -13,10 +13,10 @@ namespace ALNOMEX
         /// </summary>
         public static string ToJson<T>(this IEnumerable<T> arr, bool formatted = false) where T : JsonObject
         {
-            JsonArray a = new JsonArray();
-            foreach (var a1 in arr)
-                a.Add(a1);
-            return a.ToString(formatted);
+            JsonArray array = new JsonArray();
+            foreach (var item in arr)
+                array.Add(item);
+            return array.ToString(formatted);
         }
     }
 
