@@ -19,7 +19,7 @@ public class ABManagerInline : MonoBehaviour
     /// Calls the callback once for each inline asset that is a GameObject carrying a T; other
     /// assets are skipped.
     /// </summary>
-    public static void ForEachComponentsInLoadedAssets<T>(Action<GameObject, T> onComponen) where T : Component
+    public static void ForEachComponentsInLoadedAssets<T>(Action<GameObject, T> onComponent) where T : Component
     {
         foreach (var asset in GetAssets() ?? new Object[0])
         {
@@ -27,7 +27,7 @@ public class ABManagerInline : MonoBehaviour
             if (go == null) continue;
             T com = go.GetComponent<T>();
             if (com != null)
-                onComponen.Fire(go, com);
+                onComponent.Fire(go, com);
         }
     }
 

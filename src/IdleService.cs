@@ -27,7 +27,7 @@ public class IdleService {
 
     List<Event> events = new List<Event>();
     MonoBehaviour component;
-    Coroutine corouting;
+    Coroutine coroutine;
     DateTime stamp = DateTime.UtcNow;
 
     public void Reset()
@@ -36,7 +36,7 @@ public class IdleService {
         StopTimeout();
         // Lets one-shot events fire again in the next idle period.
         events.ForEach( e => e.issued = false);
-        StartTimout();
+        StartTimeout();
     }
 
     public bool Has(string name)
@@ -63,7 +63,7 @@ public class IdleService {
 
         // Restarted because the new deadline may come before the current wait ends.
         StopTimeout();
-        StartTimout();
+        StartTimeout();
     }
 
     public bool Remove( string name )
@@ -79,9 +79,9 @@ public class IdleService {
     float elapsed { get { return (float)(DateTime.UtcNow-stamp).TotalSeconds; } }
 
     private void StopTimeout() {
-        if (corouting != null) {
-            component.StopCoroutine( corouting );
-            corouting = null;
+        if (coroutine != null) {
+            component.StopCoroutine( coroutine );
+            coroutine = null;
         }
     }
     
@@ -96,14 +96,14 @@ public class IdleService {
         return min;
     }
 
-    private void StartTimout() {
-        if (events.Count > 0 && corouting == null) {
+    private void StartTimeout() {
+        if (events.Count > 0 && coroutine == null) {
             float elapsed = CheckTimeout();
             // A callback that calls Add has started the coroutine already.
-            if (events.Count > 0 && corouting == null) {
+            if (events.Count > 0 && coroutine == null) {
                 float duration = CalcDuration( elapsed);
                 if (duration < float.MaxValue) {
-                    corouting = component.StartCoroutine( StartTimeoutCo( duration ) );
+                    coroutine = component.StartCoroutine( StartTimeoutCo( duration ) );
                 }
             }
         }
@@ -142,8 +142,8 @@ public class IdleService {
     IEnumerator StartTimeoutCo(float seconds)
     {
         yield return new WaitForSeconds( seconds );
-        // Cleared first, since StartTimout starts nothing while a coroutine is recorded.
-        corouting = null;
-        StartTimout();
+        // Cleared first, since StartTimeout starts nothing while a coroutine is recorded.
+        coroutine = null;
+        StartTimeout();
     }
 }

@@ -132,7 +132,7 @@ public class NamePool
     /// <summary>
     /// Lookup for interning. Read fills it too, so a loaded string interns to its loaded index.
     /// </summary>
-    Dictionary<string, int> sringToIntMap = new Dictionary<string, int>();
+    Dictionary<string, int> stringToIntMap = new Dictionary<string, int>();
 
 
     public NamePool()
@@ -240,15 +240,15 @@ public class NamePool
     int FindOrCreateStringIndex(string nameString)
     {
         int index = 0;
-        if (sringToIntMap.ContainsKey(nameString))
+        if (stringToIntMap.ContainsKey(nameString))
         {
-            index = sringToIntMap[nameString];
+            index = stringToIntMap[nameString];
         }
         else
         {
             index = strings.Count;
             strings.Add(nameString);
-            sringToIntMap.Add(nameString, index);
+            stringToIntMap.Add(nameString, index);
         }
         return index;
     }

@@ -78,7 +78,7 @@ namespace ALNOMEX {
             /// Transport errors, parse exceptions, a null parse and a non-object root each get
             /// their own error code.
             /// </summary>
-            private void parseResponce(WWW request, Action<BackEndResult> onResult) {
+            private void parseResponse(WWW request, Action<BackEndResult> onResult) {
                 if (request == null) {
                     onResult.Fire(new BackEndResult(CommandStatus.Error, CommandCode.ERR_NETWORK_ERROR, "Time out!"));
                     return;
@@ -87,24 +87,24 @@ namespace ALNOMEX {
                     return;
                 }
 
-                string responceText = request.text;
+                string responseText = request.text;
 
-                object responce = null;
+                object response = null;
                 try {
-                    responce = MiniJSON.Json.Deserialize(responceText);
+                    response = MiniJSON.Json.Deserialize(responseText);
                 } catch (Exception e) {
                     onResult.Fire(new BackEndResult(CommandStatus.Error, CommandCode.ERR_RESPONCE_FORMAT_NOT_JSON, e.Message));
                     return;
                 }
 
-                if (responce == null) {
+                if (response == null) {
                     onResult.Fire(new BackEndResult(CommandStatus.Error, CommandCode.ERR_RESPONCE_FORMAT_NOT_OBJECT, "JSON parser returns null."));
                     return;
                 }
 
-                var container = responce as IDictionary;
+                var container = response as IDictionary;
                 if (container == null) {
-                    onResult.Fire(new BackEndResult(CommandStatus.Error, CommandCode.ERR_RESPONCE_FORMAT_NOT_OBJECT, "Invalid return type: " + responce.GetType()));
+                    onResult.Fire(new BackEndResult(CommandStatus.Error, CommandCode.ERR_RESPONCE_FORMAT_NOT_OBJECT, "Invalid return type: " + response.GetType()));
                     return;
                 }
 
@@ -126,7 +126,7 @@ namespace ALNOMEX {
                 return asyncResult;
             }
 
-            #region Innter Types
+            #region Inner Types
 
             /// <summary>
             /// Completion flag for one request, set by the worker coroutine when it ends.
@@ -214,12 +214,12 @@ namespace ALNOMEX {
                         // frames.
                         if (requestStopwatch.Elapsed > timeout) {
                             request.Dispose();
-                            parseResponce(null, onResult);
+                            parseResponse(null, onResult);
                             yield break;
                         }
                         yield return null;
                     }
-                    parseResponce(request, onResult);
+                    parseResponse(request, onResult);
                     request.Dispose();
                 } finally {
                     asyncResult.IsCompleted = true;

@@ -135,7 +135,7 @@ namespace ALNOMEX {
 			mReindexer = reindexerAsList.ToArray();
 		}
 
-		private Vector2[] GetProjecedVertices() {
+		private Vector2[] GetProjectedVertices() {
 			if (mReindexer == null || mReindexer.Length == 0) {
 				InitReindexer();
 			}
@@ -157,7 +157,7 @@ namespace ALNOMEX {
 		}
 
 		public void DebugDraw(Color col) {
-			var projected = GetProjecedVertices();
+			var projected = GetProjectedVertices();
 			for (int i = 0; i < projected.Length; i++) {
 				// Each vertex links to its predecessor, and vertex 0 links to the last one to
 				// close the outline.
@@ -178,7 +178,7 @@ namespace ALNOMEX {
 
 		public bool IsPointInside(Vector2 point) {
 			bool inside = false;
-			var projected = GetProjecedVertices();
+			var projected = GetProjectedVertices();
 			// Even-odd ray cast: each edge crossed by a ray running right from the point flips the
 			// result.
 			for (int i = 0, j = projected.Length - 1; i < projected.Length; j = i++) {
