@@ -66,8 +66,7 @@ public struct Extent2dInt {
         var top = src.Top - yTop;
         var right = src.Right + xRight;
         var bottom = src.Bottom + yBottom;
-        var newRectInt = new RectInt(left, top, right - left, bottom - top);
-        return newRectInt;
+        return new RectInt(left, top, right - left, bottom - top);
     }
 
     /// <summary>

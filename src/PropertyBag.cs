@@ -11,7 +11,6 @@ public class PropertyBag<TKey, TValue> : Dictionary<TKey, TValue>
         get
         {
             TValue result;
-            result = default(TValue);
 
             if (!TryGetValue(key, out result))
             {

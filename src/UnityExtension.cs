@@ -60,8 +60,7 @@ public static class UnityExtension
     }
     public static Guid ReadGuid(this BinaryReader Reader)
     {
-        var guid = new Guid(Reader.ReadBytes(16));
-        return guid;
+        return new Guid(Reader.ReadBytes(16));
     }
 
 
@@ -120,21 +119,19 @@ public static class UnityExtension
 
     public static Vector2 ReadVector2(this BinaryReader Reader)
     {
-        var result = new Vector2
+        return new Vector2
         (
             Reader.ReadSingle(),
             Reader.ReadSingle()
         );
-        return result;
     }
     public static Vector3 ReadVector3(this BinaryReader Reader)
     {
-        var result = new Vector3(
+        return new Vector3(
                                 Reader.ReadSingle(),
                                 Reader.ReadSingle(),
                                 Reader.ReadSingle()
                                 );
-        return result;
     }
     public static string ReadUTF8String(this BinaryReader Reader)
     {
@@ -142,8 +139,7 @@ public static class UnityExtension
         // A count of zero or less returns empty without reading any bytes.
         if (byteCount > 0)
         {
-            var result = new string(Encoding.UTF8.GetChars(Reader.ReadBytes(byteCount)));
-            return result;
+            return new string(Encoding.UTF8.GetChars(Reader.ReadBytes(byteCount)));
         }
         else
         {

@@ -19,8 +19,7 @@ namespace ALNOMEX
         /// </summary>
         public static string FormatInnerException(Exception e)
         {
-            var formattedString = string.Format("-----------Inner exception-----------\n{0}\n-------End of inner exception--------", e.ToString());
-            return formattedString;
+            return string.Format("-----------Inner exception-----------\n{0}\n-------End of inner exception--------", e.ToString());
         }
 
 

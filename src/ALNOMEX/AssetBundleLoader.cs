@@ -148,8 +148,7 @@ namespace ALNOMEX
             LoadedAsset loadedAsset = mLoadedAssets.Find(x => x.name == nameL);
             if (loadedAsset != null && loadedAsset.Contains(nameL))
             {
-                T asset = (T)loadedAsset.Load(nameL, typeof(T));
-                return asset;
+                return (T)loadedAsset.Load(nameL, typeof(T));
             }
             else
             {

@@ -55,13 +55,10 @@ namespace ALNOMEX {
             /// encoded. The session goes in as a "sid" cookie only when one is set.
             /// </summary>
             private static WWW createRequest(CommandsPack commands, bool commandTypeAsync, string sessionId, Uri address) {
-                byte[] data = null;
-                var container = commands;
                 var doc = new JsonObject();
                 doc["time"] = DateTime.Now.ToString("o", NumberFormatInfo.InvariantInfo);
-                doc["commands"] = container;
-                var txt = doc.ToString();
-                data = Encoding.UTF8.GetBytes(txt);
+                doc["commands"] = commands;
+                var data = Encoding.UTF8.GetBytes(doc.ToString());
 
 
                 var headers = new Dictionary<string, string>();

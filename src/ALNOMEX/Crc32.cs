@@ -22,7 +22,7 @@ namespace ALNOMEX
                 {
                     if ((temp & 1) == 1)
                     {
-                        temp = (UInt32)((temp >> 1) ^ polynomial);
+                        temp = (temp >> 1) ^ polynomial;
                     }
                     else
                     {
@@ -41,7 +41,7 @@ namespace ALNOMEX
             for (int i = startIndex; i < startIndex + length; i++)
             {
                 byte val =(byte)((crc & 0xff) ^ bytes[i]);
-                crc = (UInt32)((crc >> 8) ^ table[ val]);
+                crc = (crc >> 8) ^ table[val];
             }
             return ~crc;
         }
@@ -51,8 +51,7 @@ namespace ALNOMEX
             // Strings are hashed as UTF-16 little-endian bytes, so the result differs from a CRC
             // of the same text in UTF-8.
             byte[] buffer = Encoding.Unicode.GetBytes(data);
-            UInt32 crc = ComputeChecksum(buffer, 0, buffer.Length);
-            return crc;
+            return ComputeChecksum(buffer, 0, buffer.Length);
         }
 
         public static byte[] ComputeChecksumBytes(string data)

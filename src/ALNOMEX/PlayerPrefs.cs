@@ -71,9 +71,7 @@ namespace ALNOMEX {
         }
 
         public static int GetInt(string key, int def = 0) {
-            // The out argument overwrites this initial value, so the fallback comes only from the
-            // return below.
-            int value = def;
+            int value;
             if (TryGetInt(key, out value)) {
                 return value;
             }
@@ -81,7 +79,7 @@ namespace ALNOMEX {
         }
 
         public static string GetString(string key, string def = null) {
-            string value = def;
+            string value;
             if (TryGetString(key, out value)) {
                 return value;
             }

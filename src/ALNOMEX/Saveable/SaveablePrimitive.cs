@@ -31,8 +31,7 @@ namespace ALNOMEX.Saveable
             var bytesToSkip = headerSize - writeCount;
             if (bytesToSkip > 0)
             {
-                var bytesToWrite = new byte[bytesToSkip];
-                writer.Write(bytesToWrite);
+                writer.Write(new byte[bytesToSkip]);
             }
         }
 
