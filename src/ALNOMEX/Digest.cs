@@ -250,7 +250,7 @@ namespace ALNOMEX
                 throw new ArgumentException("Bad LZMA stream. Props not found.");
 
             // Skips the 5 property bytes; ptr ends at 9, the start of the compressed stream.
-            int ptr = 5;
+            int ptr = propsSize;
             int outputLength = data.ReadInt32(ref ptr);
 
             var decoder = new Decoder();
