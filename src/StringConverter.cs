@@ -5,10 +5,6 @@ using UnityEngine;
 using System.Globalization;
 using System.Xml;
 
-
-#if REGEX_AVAILABLE
-#endif
-
 /// <summary>
 /// String converter of the data.
 /// </summary>

@@ -24,7 +24,6 @@ public class WebGLPlugin
     public static void Init()
     {
         // Force execution of the static initializer
-        GC.KeepAlive(null);
     }
 
 

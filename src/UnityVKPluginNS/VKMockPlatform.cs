@@ -39,10 +39,6 @@ namespace UnityVKPluginNS
             mRequests = new VKMockRequests();
             mRequests.OnApiError += HandleApiError;
             mRequests.OnApiResponse += HandleApiResponse;
-
-            // Reads the two events that nothing here raises.
-            GC.KeepAlive(OnTokenHasExpired);
-            GC.KeepAlive(OnReceivedNewToken);
         }
 
         private bool internalInitComplete

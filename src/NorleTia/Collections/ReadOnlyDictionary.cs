@@ -57,8 +57,8 @@ namespace NorleTia.Collections {
 
         public Tv this[Tk key] {
             get { return _wrapped[key]; }
-            // Throws before any write. The KeepAlive call only references value.
-            set { write(); GC.KeepAlive(value); }
+            // Throws before any write.
+            set { write(); }
         }
 
         public IEnumerator GetEnumerator() {
