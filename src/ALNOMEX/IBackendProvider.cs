@@ -3,7 +3,7 @@ namespace ALNOMEX
 	public interface IBackendProvider
 	{
 		/// <summary>
-		/// Builds a backend for one address; timeout is an int whose unit is not given here.
+		/// Builds a backend for one address; timeout is in milliseconds.
 		/// </summary>
 		IBackend Create(string address, int timeout);
 	}

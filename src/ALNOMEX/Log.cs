@@ -233,8 +233,7 @@ namespace ALNOMEX
                 {
                     if (!reverse)
                     {
-                        // ForEach on a Queue is not a BCL member and must come from an extension
-                        // defined elsewhere in the project.
+                        // Extension.ForEach, oldest entry first.
                         mStringsLog.ForEach(x =>
                         {
                             x(bld);
