@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// Simple wildcard matcher.
 /// Usage:
-/// Wildcard w = new Wildcard("?ndow*.exe");
+/// Wildcard w = new Wildcard("?indow*.exe");
 /// if (w.Match("Windows NT.exe"))
 ///		DoSomething();
 /// </summary>
