@@ -62,7 +62,7 @@ namespace ALNOMEX
             var dataPath = Path.Combine(Application.streamingAssetsPath, fileName);
             if (Application.platform == RuntimePlatform.Android)
                 return dataPath;
-            return "file://" + Path.Combine(Application.streamingAssetsPath, fileName);
+            return "file://" + dataPath;
         }
 
         /// <summary>
